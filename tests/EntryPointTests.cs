@@ -53,7 +53,7 @@ public class EntryPointTests
         logger.Debug("e");
         logger.Fatal(exception, "f");
 
-        Assert.Equal(new[] { "Info a", "Error b boom", "Error c", "Warn d", "Warn e", "Warn f" }, log.Lines);
+        Assert.Equal(new[] { "Info a", "Error b boom", "Error c", "Warn d", "Warn e", "Error f boom" }, log.Lines);
     }
 
     [Fact]

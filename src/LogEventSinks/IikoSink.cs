@@ -20,13 +20,13 @@ namespace Plugin.LogEventSinks
             // default culture.
             var renderMessage = logEvent.RenderMessage(_formatProvider);
             
-            // An error carrying an exception is logged together with that exception so the host
-            // keeps its stack trace.
-            if (logEvent.Level == LogEventLevel.Error && logEvent.Exception != null)
+            // An error or fatal event carrying an exception is logged together with that exception
+            // so the host keeps its stack trace.
+            if (logEvent.Level >= LogEventLevel.Error && logEvent.Exception != null)
             {
                 PluginContext.Log.Error(renderMessage, logEvent.Exception);
             }
-            else if (logEvent.Level == LogEventLevel.Error)
+            else if (logEvent.Level >= LogEventLevel.Error)
             {
                 PluginContext.Log.Error(renderMessage);
             }
@@ -36,8 +36,8 @@ namespace Plugin.LogEventSinks
             }
             else
             {
-                // Every level not handled above, including Debug, Verbose and Fatal, is logged as
-                // a warning.
+                // Every level not handled above, including Debug and Verbose, is logged as a
+                // warning.
                 PluginContext.Log.Warn(renderMessage);
             }
         }
