@@ -16,8 +16,7 @@ namespace Plugin.Extensions
             this LoggerSinkConfiguration loggerConfiguration,
             IFormatProvider formatProvider = null)
         {
-            return loggerConfiguration.Sink(new IikoSink(formatProvider)
-            );
+            return loggerConfiguration.Sink(new IikoSink(formatProvider));
         }
     }
 }
